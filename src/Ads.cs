@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+public class Ads : MonoBehaviour {
+	void Start() {
+		// The handler is removed in OnDestroy; a new delegate with the same target and method
+		// matches the one added here.
+		PlayerController.GameOver += new EventManager.eventHandler(OnGameOver);
+	}
+
+	void OnDestroy() {
+		PlayerController.GameOver -= new EventManager.eventHandler(OnGameOver);
+	}
+
+	void OnGameOver() {
+
+	}
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class Bullet : MonoBehaviour {
+	[Header("Movement")]
+	[SerializeField] private float bulletSpeed = 50f;
+	[Header("Damage")]
+	public float damage = 100f;
+	private UIManager scr_uimanager;
+
+	void Start() {
+		scr_uimanager = GameObject.FindGameObjectWithTag("GameController").GetComponent<UIManager>();
+		// Bullets are cleared on every kind of start, including after a lost life, so none carry
+		// over.
+		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStartOverLifeLose += new EventManager.eventHandler(OnGameStart);
+	}
+
+	void OnDestroy() {
+		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStartOverLifeLose -= new EventManager.eventHandler(OnGameStart);
+	}
+
+	void OnGameStart() {
+		Destroy(this.gameObject);
+	}
+
+	void Update() {
+		if(!scr_uimanager.isPlaying) { return; }
+		// Moves along local up; enemy bullets spawn at Euler(-90,0,0), which turns up into
+		// (0,0,-1).
+		transform.position += transform.up * Time.deltaTime * bulletSpeed;
+	}
+}
