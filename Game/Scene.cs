@@ -178,7 +178,7 @@ public class Scene
         Make("bullet spawn point", o.transform).transform.localPosition = new Vector3(0, 0, -1.5f);
         enemy.isCapableOfFiring = level > 1;
         Set(enemy, "vec_startPosition", new Vector3(0, 0, 60), "minBound", -8f, "maxBound", 8f, "go_bullet", bullet, "fireRate", 0.5f * (level - 1),
-            "maxHealth", 100f * level, "strength", 0.5f + 0.5f * level, "go_explosion", explosion);
+            "maxHealth", 100f * level, "strength", new[] { 1f, 2f, 2.5f }[level - 1], "go_explosion", explosion);
         return o;
     }
 }
