@@ -31,7 +31,7 @@ public class Scene
             "as_buttonClick", Sound("click", Make("click", gameController.transform), 0.2f),
             "as_achievement", Sound("achievement", Make("achievement", gameController.transform), 1.5f));
 
-        Transform menu = Screen("cg_menu", gameController);
+        Screen("cg_menu", gameController);
         Transform options = Screen("cg_optionsMenu", gameController);
         Widget<Slider>(ui, "slider_musicVolume", options);
         Widget<Slider>(ui, "slider_soundVolume", options);

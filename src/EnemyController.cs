@@ -55,7 +55,7 @@ public class EnemyController : MonoBehaviour {
 	void SubscribeEvents() {
 		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
 		UIManager.GoBackToMenu += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
 		UIManager.GameStartOverLifeLose += new EventManager.eventHandler(OnGameStart);
 	}
 

@@ -136,8 +136,8 @@ public class PlayerController : MonoBehaviour
 		previousRecord = record;
 		isRecordBrokenTriggered = false;
 
-		// Indexes by ship id, so the multiplier table needs one entry per ship; the value is
-		// stored but the score rate below does not read it.
+		// Indexes by ship id, so the multiplier table needs one entry per ship; it is the score
+		// rate per second.
 		currentScoreMultiplier = scoreMultipliers[currentSpaceship];
 
 		ResetPlayerTransform();
@@ -295,7 +295,7 @@ public class PlayerController : MonoBehaviour
 
 		// Truncates tilt to two decimals so tiny sensor noise below 0.01 reads as zero and the
 		// ship neither drifts nor banks. Example: 0.0179 becomes 0.01.
-		inclination = ((int)Mathf.Floor(Input.acceleration.x * 100))/100f;
+		inclination = ((int)(Input.acceleration.x * 100))/100f;
 		
 		inclinationZ = inclination * Time.deltaTime * movementSpeed * 2;
 
@@ -323,7 +323,7 @@ public class PlayerController : MonoBehaviour
 
 	private void CalculateScore()
 	{
-		actualScore += Time.deltaTime * 40;
+		actualScore += Time.deltaTime * currentScoreMultiplier;
 	}
 
 	private void UpdateScore()
@@ -421,7 +421,6 @@ public class PlayerController : MonoBehaviour
 		{
 			Destroy(_other.gameObject);
 			ReduceHealth();
-			UpdateHealthBar();
 		}
 	}
 
@@ -465,6 +464,7 @@ public class PlayerController : MonoBehaviour
 	private void ReduceHealth()
 	{
 		health -= 5;
+		UpdateHealthBar();
 		EZCameraShake.CameraShaker.Instance.ShakeOnce(5f, 5f, 0.3f, 0.3f);
 		// Bullet damage of 5 per hit; reaching zero or below ends the game at once, whatever lives
 		// the bars showed.

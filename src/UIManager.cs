@@ -305,7 +305,7 @@ public class UIManager : MonoBehaviour
 
         DisableCanvasGroup(cg_player);
 
-        ShowGameoverScreen();
+        StartCoroutine(CheckIfInternetIsAccessible(InternetAccesible));
     }
 
     private void StopBackgroundSound()

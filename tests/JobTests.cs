@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -141,6 +142,66 @@ public class JobTests : Play
         Assert.True(scene.player.activeSelf);
         Assert.True(Shown("cg_player"));
         Assert.All(enemies, e => Assert.True(e == null));
+    }
+
+    [Fact]
+    public void Game_over_says_you_lost_then_offline_counts_the_score_up_against_the_record()
+    {
+        LoseAllLives();
+        Assert.False(Playing("music"));
+        Assert.Equal((int)ship.record, PlayerPrefs.GetInt(PlayerPreferences.str_record));
+        Do("wait 0.5");
+        Assert.Equal(1, Screen("cg_youLost").alpha);
+        Assert.Equal(0, Screen("cg_gameover").alpha);
+
+        Do("wait 1.2");
+        Assert.Equal(0, Screen("cg_youLost").alpha);
+        Assert.Equal(1, Screen("cg_gameover").alpha);
+        Assert.NotEqual(Meters(ship.score), Text("txt_scoreInGameoverScreen"));
+        Do("wait 1.5");
+        Assert.True(Shown("cg_gameover"));
+        Assert.Equal(0, Screen("cg_rewardScreen").alpha);
+        Assert.Equal(Meters(ship.score), Text("txt_scoreInGameoverScreen"));
+        Assert.Equal(Meters(ship.record), Text("txt_recordInGameoverScreen"));
+        Assert.Equal(1, scene.Part<Image>("img_progressBar").fillAmount);
+    }
+
+    [Fact]
+    public void A_watched_reward_video_continues_the_run_with_full_health()
+    {
+        Online();
+        LoseAllLives();
+        uint score = ship.score;
+        var enemies = Tagged("Enemy");
+        Do("wait 1.5");
+        Assert.True(Shown("cg_rewardScreen"));
+        Assert.Equal(0, Screen("cg_gameover").alpha);
+
+        Do("click watch-ad", "wait 0.1");
+        Assert.Equal("3", Text("txt_gameResumeIn"));
+        Do("wait 3.3");
+        Assert.Equal(0, Screen("cg_rewardScreen").alpha);
+        Assert.True(scene.player.activeSelf);
+        Assert.True(Shown("cg_player"));
+        Assert.Equal(new[] { 1f, 1f, 1f }, Health);
+        Assert.InRange(ship.score, score + 1, score + 20);
+        Assert.All(enemies, e => Assert.True(e == null));
+    }
+
+    [Theory]
+    [InlineData("watch-ad")]
+    [InlineData("cancel-ad")]
+    public void A_skipped_or_cancelled_reward_leads_to_the_game_over_screen(string button)
+    {
+        Advertisement.viewerResult = ShowResult.Skipped;
+        Online();
+        LoseAllLives();
+        Do("wait 1.5");
+        Assert.True(Shown("cg_rewardScreen"));
+        Do("click " + button, "wait 2");
+        Assert.Equal(0, Screen("cg_rewardScreen").alpha);
+        Assert.True(Shown("cg_gameover"));
+        Assert.False(scene.player.activeSelf);
     }
 
     [Fact]

@@ -8,10 +8,13 @@ public class RuleTests : Play
 {
     static object Field(object script, string name) => script.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
 
-    // Lets the enemy manager send one enemy, of the type the checkpoints reached; the enemy looks the
-    // manager up when it starts.
-    GameObject OneEnemy()
+    // Plays past the 2000 checkpoint alone, then lets the enemy manager send one enemy, which fires;
+    // the enemy looks the manager up when it starts.
+    GameObject FiringEnemy()
     {
+        PlayAlone();
+        ship.IncrementScoreBy(2000);
+        Do("wait 0.1");
         scene.enemyManager.SetActive(true);
         Do("wait 0.07");
         scene.enemyManager.SetActive(false);
@@ -32,10 +35,7 @@ public class RuleTests : Play
     [Fact]
     public void An_enemy_bullet_takes_5_and_a_crash_drops_to_the_bar_below()
     {
-        PlayAlone();
-        ship.IncrementScoreBy(2000);
-        Do("wait 0.1");
-        SteerTo(OneEnemy().transform.position.x);
+        SteerTo(FiringEnemy().transform.position.x);
         for (int i = 0; i < 150 && Health[2] == 1; i++) Do("wait 0.03");
         Assert.Equal(25f / 30, Health[2], 3);
         Do("wait 0.1");
@@ -87,14 +87,42 @@ public class RuleTests : Play
     [Fact]
     public void Damage_is_divided_by_the_enemy_strength()
     {
-        PlayAlone();
-        ship.IncrementScoreBy(2000);
-        Do("wait 0.1");
-        GameObject enemy = OneEnemy();
+        GameObject enemy = FiringEnemy();
         SteerTo(enemy.transform.position.x);
         Do("tap", "tap", "tap", "wait 1");
         Assert.True(enemy != null);
         Do("tap", "wait 1");
         Assert.True(enemy == null);
+    }
+
+    [Fact]
+    public void Each_ship_scores_at_its_own_rate()
+    {
+        StartWith(() => PlayerPrefs.SetInt(PlayerPreferences.str_spaceshipId, 2));
+        PlayAlone();
+        Do("wait 1");
+        Assert.InRange(ship.score, 59u, 60u);
+    }
+
+    [Fact]
+    public void An_enemy_bullet_that_takes_the_last_health_ends_the_game_at_once()
+    {
+        GameObject enemy = FiringEnemy();
+        // A shortcut to the last 5 of the last bar.
+        typeof(PlayerController).GetField("health", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ship, 5f);
+        SteerTo(enemy.transform.position.x);
+        for (int i = 0; i < 150 && scene.player.activeSelf; i++) Do("wait 0.03");
+        Do("wait 0.6");
+        Assert.True(scene.ui.isGameOver);
+        Assert.Equal(0, Screen("cg_livesRemaining").alpha);
+    }
+
+    [Fact]
+    public void A_tilt_below_a_hundredth_leaves_the_ship_still()
+    {
+        PlayAlone();
+        Do("tilt -0.003", "wait 1");
+        Assert.Equal(0, ship.transform.position.x);
+        Assert.Equal(0, ship.transform.rotation.z);
     }
 }

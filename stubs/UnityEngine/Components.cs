@@ -56,19 +56,12 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is animated here.
     public class Animation : Component
     {
-        public bool isPlaying;
+        public void Play() { }
 
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
+        public void Stop() { }
     }
 
     public class CanvasGroup : Component
