@@ -473,11 +473,11 @@ public class UIManager : MonoBehaviour
 
     private void HandleShowResult(ShowResult _result)
     {
-        //Method that handles the results from the ad that was displayed. In case the user watched the whole ad, he can Resume the game. If he skipped it, a gameover scores screen is showed.
+        //Method that handles the results from the ad that was displayed. In case the user watched the whole ad, he can Resume the game. If he skipped it, or it failed, a gameover scores screen is showed.
         if (_result == ShowResult.Finished)
         {
             ResumeGame();
-        } else if(_result == ShowResult.Skipped)
+        } else
         {
             ShowGameoverScreen();
         }

@@ -189,11 +189,12 @@ public class JobTests : Play
     }
 
     [Theory]
-    [InlineData("watch-ad")]
-    [InlineData("cancel-ad")]
-    public void A_skipped_or_cancelled_reward_leads_to_the_game_over_screen(string button)
+    [InlineData("watch-ad", ShowResult.Skipped)]
+    [InlineData("watch-ad", ShowResult.Failed)]
+    [InlineData("cancel-ad", ShowResult.Skipped)]
+    public void A_skipped_failed_or_cancelled_reward_leads_to_the_game_over_screen(string button, ShowResult result)
     {
-        Advertisement.viewerResult = ShowResult.Skipped;
+        Advertisement.viewerResult = result;
         Online();
         LoseAllLives();
         Do("wait 1.5");
