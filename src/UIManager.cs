@@ -870,7 +870,7 @@ public class UIManager : MonoBehaviour
     //Method to animate the gameover scores. The bar getting filled and the score going up.
     private IEnumerator ShowGameOverScoreCoroutine()
     {
-        float _endScore = (float) scr_playerController.score;
+        float _endScore = scr_playerController.score;
 
         img_progressBar.fillAmount = 0f;
 
@@ -883,7 +883,7 @@ public class UIManager : MonoBehaviour
             float _score = Mathf.Lerp(0f, _endScore, t);
 
             //This is the progress bar
-            img_progressBar.fillAmount = _score / (float)scr_playerController.record;
+            img_progressBar.fillAmount = _score / scr_playerController.record;
 
             //This is the text showing how much distance in meters the player passed throughout the game.
             txt_scoreInGameoverScreen.text = Utility.GetStringWithSpaceBetweenCharacters(((int) _score).ToString()) + " m";
