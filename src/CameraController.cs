@@ -27,8 +27,7 @@ public class CameraController : MonoBehaviour {
 
 	void LateUpdate() {
 		if(tr_target == null) { return; }
-		Vector3 pos = vec_startPosition;
-		pos = tr_target.position + vec_offset;
+		Vector3 pos = tr_target.position + vec_offset;
 		// With t of 1, Lerp returns pos, so the camera snaps to it.
 		Vector3 finalPosition = Vector3.Lerp(transform.position, pos, 1f);
 		transform.position = finalPosition;

@@ -89,7 +89,7 @@ public class EnemyManager : MonoBehaviour {
 
 	void Instantiate() {
 		// Spawned at the origin; EnemyController sets its own position in Start.
-		GameObject go_enemy_instance = Instantiate(go_enemy[enemyId], Vector3.zero, Quaternion.identity);
+		Instantiate(go_enemy[enemyId], Vector3.zero, Quaternion.identity);
 	}
 
 	public void PlayExplosion() {
