@@ -103,7 +103,7 @@ public class EnemyController : MonoBehaviour {
 
 	float GetDamage(Bullet _bullet) {
 		// Damage is divided by strength; 100 damage against strength 2 takes 50 health.
-		return _bullet.damage * 1 / strength;
+		return _bullet.damage / strength;
 	}
 
 	void OutOfHealth() {

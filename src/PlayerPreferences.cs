@@ -129,7 +129,7 @@ public class PlayerPreferences : MonoBehaviour
 	public static bool IsTutorialShown()
 	{
 		if(PlayerPrefs.HasKey(str_tutorial))
-			return PlayerPrefs.GetInt(str_tutorial) == 1 ? true : false;
+			return PlayerPrefs.GetInt(str_tutorial) == 1;
 		
 		else
 			return false;
