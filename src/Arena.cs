@@ -55,8 +55,8 @@ public class Arena : MonoBehaviour {
 	}
 
 	void SubscribeEvents() {
-		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart += OnGameStart;
+		UIManager.GameStartOverReward += OnGameStart;
 	}
 
 	void OnGameStart() {
@@ -65,8 +65,8 @@ public class Arena : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart -= OnGameStart;
+		UIManager.GameStartOverReward -= OnGameStart;
 	}
 
 	void Update() {

@@ -19,8 +19,8 @@ public class ArenaGenerator : MonoBehaviour {
 	private int nextIndex;
 
 	void Start() {
-		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart += OnGameStart;
+		UIManager.GameStartOverReward += OnGameStart;
 	}
 
 	void OnGameStart() {
@@ -37,8 +37,8 @@ public class ArenaGenerator : MonoBehaviour {
 		// The material is shared, so its colour goes back to the first entry when this is
 		// destroyed.
 		mat_ground.color = col_grounds[0];
-		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart -= OnGameStart;
+		UIManager.GameStartOverReward -= OnGameStart;
 	}
 
 	public void GenerateArena() {

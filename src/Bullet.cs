@@ -11,15 +11,15 @@ public class Bullet : MonoBehaviour {
 		scr_uimanager = GameObject.FindGameObjectWithTag("GameController").GetComponent<UIManager>();
 		// Bullets are cleared on every kind of start, including after a lost life, so none carry
 		// over.
-		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverLifeLose += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart += OnGameStart;
+		UIManager.GameStartOverReward += OnGameStart;
+		UIManager.GameStartOverLifeLose += OnGameStart;
 	}
 
 	void OnDestroy() {
-		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverLifeLose -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart -= OnGameStart;
+		UIManager.GameStartOverReward -= OnGameStart;
+		UIManager.GameStartOverLifeLose -= OnGameStart;
 	}
 
 	void OnGameStart() {

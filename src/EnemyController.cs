@@ -53,17 +53,17 @@ public class EnemyController : MonoBehaviour {
 	}
 
 	void SubscribeEvents() {
-		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
-		UIManager.GoBackToMenu += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverLifeLose += new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart += OnGameStart;
+		UIManager.GoBackToMenu += OnGameStart;
+		UIManager.GameStartOverReward += OnGameStart;
+		UIManager.GameStartOverLifeLose += OnGameStart;
 	}
 
 	void OnDestroy() {
-		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GoBackToMenu -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverLifeLose -= new EventManager.eventHandler(OnGameStart);
+		UIManager.GameStart -= OnGameStart;
+		UIManager.GoBackToMenu -= OnGameStart;
+		UIManager.GameStartOverReward -= OnGameStart;
+		UIManager.GameStartOverLifeLose -= OnGameStart;
 	}
 
 	void OnGameStart() {

@@ -34,17 +34,17 @@ public class EnemyManager : MonoBehaviour {
 	}
 
 	void SubscribeEvents() {
-		UIManager.GameStart += new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward += new EventManager.eventHandler(OnGameStartOverReward);
-		PlayerController.GameOver += new EventManager.eventHandler(OnGameOver);
-		PlayerController.CheckpointCrossed += new EventManager.eventHandlerWithOneArg(OnCheckpointCross);
+		UIManager.GameStart += OnGameStart;
+		UIManager.GameStartOverReward += OnGameStartOverReward;
+		PlayerController.GameOver += OnGameOver;
+		PlayerController.CheckpointCrossed += OnCheckpointCross;
 	}
 
 	void OnDestroy() {
-		UIManager.GameStart -= new EventManager.eventHandler(OnGameStart);
-		UIManager.GameStartOverReward -= new EventManager.eventHandler(OnGameStartOverReward);
-		PlayerController.GameOver -= new EventManager.eventHandler(OnGameOver);
-		PlayerController.CheckpointCrossed -= new EventManager.eventHandlerWithOneArg(OnCheckpointCross);
+		UIManager.GameStart -= OnGameStart;
+		UIManager.GameStartOverReward -= OnGameStartOverReward;
+		PlayerController.GameOver -= OnGameOver;
+		PlayerController.CheckpointCrossed -= OnCheckpointCross;
 	}
 
 	void OnGameStart() {
