@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class EventManager : MonoBehaviour {
 	public delegate void eventHandler();
-	public delegate void eventHandlerWithOneArg(int a);
+	public delegate void eventHandlerWithOneArg(int _value);
 
 	public static void EventTrigger(eventHandler _event) {
 		// A delegate with no subscribers is null, and invoking it would throw.
